@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Events.UIEvents;
-using Events;
 
 /// <summary>
 /// The pop-up asking whether to return to the map. Confirming loads the map scene.

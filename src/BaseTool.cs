@@ -203,7 +203,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,IDragHandler,IEndDra
 			SoundManager.PlayOneShot (endDragSound);
 		}
 		if (!string.IsNullOrEmpty (m_dragingToolSoundId)) {
-			AudioManager.Instance.StopMusicByGUID (m_dragingToolSoundId);
+			SoundManager.StopMusicByGUID (m_dragingToolSoundId);
 			m_dragingToolSoundId = null;
 		}
     }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Events.UIEvents;
-using Events;
 
 /// <summary>
 /// A single pop-up whose text, buttons and callbacks are held in statics set by ShowConfirm.

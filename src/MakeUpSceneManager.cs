@@ -227,6 +227,7 @@ public class MakeUpSceneManager : NormalSceneManager
         EventManager.AddListener("Events.ViewEvents.ResetCharacterMakeUp", ResetChangeSpriteMakeUp);
         EventManager.AddListener<bool>("Events.ViewEvents.SetDoraEyeState", SetDoraEyeState);
         EventManager.AddListener("Events.ViewEvents.SaveMainCharacter", SaveMainCharacter);
+        EventManager.AddListener<RenderTexturePainter, RenderTexturePainter>("Events.ViewEvents.GetCurrentRenderTexturePainter", GetCurrentRenderTexturePainter);
     }
 
     protected override void removeListener()
@@ -236,6 +237,7 @@ public class MakeUpSceneManager : NormalSceneManager
         EventManager.RemoveListener("Events.ViewEvents.ResetCharacterMakeUp", ResetChangeSpriteMakeUp);
         EventManager.RemoveListener<bool>("Events.ViewEvents.SetDoraEyeState", SetDoraEyeState);
         EventManager.RemoveListener("Events.ViewEvents.SaveMainCharacter", SaveMainCharacter);
+        EventManager.RemoveListener<RenderTexturePainter, RenderTexturePainter>("Events.ViewEvents.GetCurrentRenderTexturePainter", GetCurrentRenderTexturePainter);
     }
 
     /// <summary>

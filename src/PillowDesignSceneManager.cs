@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using DG.Tweening;
-using Logger;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -259,7 +258,7 @@ public class PillowDesignSceneManager : NormalSceneManager
 
     protected override void ShowBeginAnim()
     {
-        base.ShowTalkingAnim("dora_m4_whynotmake");
+        base.ShowTalkingAnim("dora_m4_whynotmake", 0);
     }
 
     /// <summary>
@@ -313,7 +312,7 @@ public class PillowDesignSceneManager : NormalSceneManager
         }
         catch (Exception e)
         {
-            Logger.Logger.Error(e.Message);
+            Logger.Error(e.Message);
         }
     }
 
@@ -346,14 +345,14 @@ public class PillowDesignSceneManager : NormalSceneManager
     private void PreStart()
     {
         SoundManager.PlayOneShot(GuideAudio[0]);
-        CurrentStep = DesignStep.clipart;
         CurrentSubStep = SubStep.bottom;
+        CurrentStep = DesignStep.clipart;
     }
 
     protected override void ChooseFirstType(string typeName)
     {
         _currentType = GetTypeByString(typeName);
-        Logger.Logger.Log("FirstType:" + typeName);
+        Logger.Log("FirstType:" + typeName);
     }
 
     protected override void ChooseSecondType(string typeName)
@@ -501,7 +500,7 @@ public class PillowDesignSceneManager : NormalSceneManager
                     }
                     else
                     {
-                        Logger.Logger.Warning(c.Key + " is not in the  spriteCount dictionary");
+                        Logger.Warning(c.Key + " is not in the  spriteCount dictionary");
                     }
                 }
             }
@@ -647,7 +646,7 @@ public class PillowDesignSceneManager : NormalSceneManager
         Sprite sprite = trans.GetComponentInChildren<SpriteRenderer>().sprite;
         // Assumes the sprite is already in _spriteCount; an unknown sprite here throws.
         _spriteCount[sprite]--;
-        Logger.Logger.Warning("spriteName:" + sprite.name);
+        Logger.Warning("spriteName:" + sprite.name);
         int index = _all.IndexOf(trans);
         if (index != -1)
         {
@@ -707,7 +706,7 @@ public class PillowDesignSceneManager : NormalSceneManager
 
 	private void OnClick(SpriteLayerInputManager.TouchEvent evt)
 	{
-		Logger.Logger.Log(evt.pointerOnObject.name);
+		Logger.Log(evt.pointerOnObject.name);
 		string name = (evt.pointerOnObject.name);
 		if (name.Contains("Words") || name.Contains("Decorate"))
 		{

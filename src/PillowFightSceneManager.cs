@@ -93,7 +93,7 @@ public class PillowFightSceneManager : ScenesManager
         Sentence.transform.parent.localScale = Vector3.zero;
         Sentence.transform.parent.gameObject.SetActive(true);
         OriginPos = TalkingDora.localPosition;
-        EventManager.TriggerEvent<bool>(EventKey.UIEvents.HandleMask, true);
+        EventManager.TriggerEvent<bool>(Events.UIEvents.HandleMask, true);
         TalkingDora.DOLocalMove(TalkingDoraPos.localPosition, 1.0f).SetEase(Ease.OutBack).OnComplete(() =>
         {
             TalkingDora.GetComponent<Animator>().Play(anim);
@@ -184,20 +184,20 @@ public class PillowFightSceneManager : ScenesManager
 
 	protected override void addListener ()
 	{
-		EventManager.AddListener (EventKey.ViewEvents.BeginCountDown, PreCountDown);
-		EventManager.AddListener (EventKey.ViewEvents.Replay,Replay);
-		EventManager.AddListener (EventKey.ViewEvents.Resume, Resume);
-		EventManager.AddListener (EventKey.ViewEvents.Pause, Pause);
-		EventManager.AddListener (EventKey.ViewEvents.ShowTalkingAnim, ShowBeginAnim);
+		EventManager.AddListener (Events.ViewEvents.BeginCountDown, PreCountDown);
+		EventManager.AddListener (Events.ViewEvents.Replay,Replay);
+		EventManager.AddListener (Events.ViewEvents.Resume, Resume);
+		EventManager.AddListener (Events.ViewEvents.Pause, Pause);
+		EventManager.AddListener (Events.ViewEvents.ShowTalkingAnim, ShowBeginAnim);
 	}
 
 	protected override void removeListener ()
 	{
-		EventManager.RemoveListener (EventKey.ViewEvents.BeginCountDown, PreCountDown);
-		EventManager.RemoveListener (EventKey.ViewEvents.Replay,Replay);
-		EventManager.RemoveListener (EventKey.ViewEvents.Resume, Resume);
-		EventManager.RemoveListener (EventKey.ViewEvents.Pause, Pause);
-		EventManager.RemoveListener (EventKey.ViewEvents.ShowTalkingAnim, ShowBeginAnim);
+		EventManager.RemoveListener (Events.ViewEvents.BeginCountDown, PreCountDown);
+		EventManager.RemoveListener (Events.ViewEvents.Replay,Replay);
+		EventManager.RemoveListener (Events.ViewEvents.Resume, Resume);
+		EventManager.RemoveListener (Events.ViewEvents.Pause, Pause);
+		EventManager.RemoveListener (Events.ViewEvents.ShowTalkingAnim, ShowBeginAnim);
 	}
 
 	protected override void Start ()
@@ -240,13 +240,13 @@ public class PillowFightSceneManager : ScenesManager
 
 	private void Resume()
 	{
-		EventManager.TriggerEvent (EventKey.UIEvents.BeginCountDown);
+		EventManager.TriggerEvent (Events.UIEvents.BeginCountDown);
 	}
 
 	private void StartGame ()
 	{
 		ResetGame ();
-		EventManager.TriggerEvent (EventKey.UIEvents.ShowLevel);
+		EventManager.TriggerEvent (Events.UIEvents.ShowLevel);
 	}
 
 	private void ResetGame()
@@ -279,8 +279,8 @@ public class PillowFightSceneManager : ScenesManager
 		_npcScore = 0;
 		_playerScore = 0;
 		_currentWave = 0;
-		EventManager.TriggerEvent(EventKey.UIEvents.SetScore,_npcScore,_playerScore);
-		EventManager.TriggerEvent(EventKey.UIEvents.SetTime,_leftTime);
+		EventManager.TriggerEvent(Events.UIEvents.SetScore,_npcScore,_playerScore);
+		EventManager.TriggerEvent(Events.UIEvents.SetTime,_leftTime);
 	}
 
 	private void PreCountDown()
@@ -331,7 +331,7 @@ public class PillowFightSceneManager : ScenesManager
 				if (sec != _leftTime) 
 				{
 					_leftTime = sec;
-					EventManager.TriggerEvent (EventKey.UIEvents.SetTime, _leftTime);
+					EventManager.TriggerEvent (Events.UIEvents.SetTime, _leftTime);
 				}
 			}
 		}
@@ -349,7 +349,7 @@ public class PillowFightSceneManager : ScenesManager
 			if (_currentLevel == MAX_LEVEL-1) 
 			{
 				PayContentManager.Instance.SetLevelProgress (6);
-				EventManager.TriggerEvent (EventKey.UIEvents.ShowPopUp, true);
+				EventManager.TriggerEvent (Events.UIEvents.ShowPopUp, true);
 			}
 			else
 			{
@@ -360,7 +360,7 @@ public class PillowFightSceneManager : ScenesManager
         }
 		else
 		{
-			EventManager.TriggerEvent (EventKey.UIEvents.ShowPopUp, false);
+			EventManager.TriggerEvent (Events.UIEvents.ShowPopUp, false);
 		}
     }
 
@@ -584,7 +584,7 @@ public class PillowFightSceneManager : ScenesManager
 			Shake ();
 			SoundManager.PlayOneShot ("InGame/playerhit",false);
 		}
-		EventManager.TriggerEvent (EventKey.UIEvents.SetScore, _npcScore, _playerScore);
+		EventManager.TriggerEvent (Events.UIEvents.SetScore, _npcScore, _playerScore);
 	}
 
 	private void CheckNPCDone()
@@ -693,7 +693,7 @@ public class PillowFightSceneManager : ScenesManager
 			{
 				NPCs[i].GetComponentInChildren<Animator>().enabled = false;
 			}
-			EventManager.TriggerEvent (EventKey.UIEvents.Pause);
+			EventManager.TriggerEvent (Events.UIEvents.Pause);
 		}
 	}
 

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Events;
-using Events.UIEvents;
-using PixelCrushers.DialogueSystem;
 
 /// <summary>
 /// Drives the pillow-fight screen from UI events: board slide-in, level banner, spoken 3-2-1-GO
@@ -267,6 +264,9 @@ public class PillowFightUIManager : NormalUIManager {
             return;
         }
 
+        if (!CountDownTrans.gameObject.activeSelf) {
+            CountDownTrans.gameObject.SetActive (true);
+        }
         var display = CountDownTrans.GetComponentInChildren<Text> ();
 
 		if (_leftTime == 0) {
@@ -298,10 +298,6 @@ public class PillowFightUIManager : NormalUIManager {
 			var color = display.color;
 			color.a = 1f;
 			display.color = color;
-
-			if (!CountDownTrans.gameObject.activeSelf) {
-				CountDownTrans.gameObject.SetActive (true);
-			}
 
 			CountDownTrans.DOScale (Vector3.one, 0.75f);
 			display.DOFade (0f, 0.75f).OnComplete (() => {

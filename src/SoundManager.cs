@@ -138,6 +138,11 @@ public class SoundManager : MonoBehaviour {
         source.Play();
     }
 
+    // The only sound ids SoundManager keeps are the clip names of its looping sounds.
+    public static void StopMusicByGUID(string guid) {
+        Instance.StopContinuousSound(guid);
+    }
+
     public static float PlayOneShot(string path, bool needDontDestroy = false, float delay = 0) {
         Logger.Log("Play:" + path);
         var clip = ResourcesLoader.loadResources(path) as AudioClip;

@@ -1,11 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Events;
-using Events.UIEvents;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using PixelCrushers.DialogueSystem;
 
 /// <summary>
 /// Plays the comic intro one panel at a time, each panel waiting for the previous panel's voice

@@ -46,6 +46,8 @@ public class VideoCheck : PopUpUIManager
 					// The handlers are only hooked when an ad was actually shown.
 					PluginManager.Instance.OnAdsRewardHandler += OnAdsRewardHandler;
 					PluginManager.Instance.OnAdsRemoveHandler += OnAdsRemovedHandler;
+					PluginManager.Instance.OnAdsFailedHandler += OnAdsFailedHandler;
+					PluginManager.Instance.OnAdsShowHandler += OnAdsShowHandler;
 				}
 			}
 			else

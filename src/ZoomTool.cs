@@ -124,7 +124,7 @@ public class ZoomTool : MonoBehaviour
 			{
 				_rotating = false;
 				HandlingTrans = null;
-				EventManager.TriggerEvent<bool>(EventKey.UIEvents.HandleZoomAnim,true);
+				EventManager.TriggerEvent<bool>(Events.UIEvents.HandleZoomAnim,true);
 				return;
 			}
 			if(_rotating && HandlingTrans == transform)

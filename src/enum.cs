@@ -28,6 +28,7 @@ public enum ChangeSpriteType
 }
 public enum ModuleType
 {
+	kNone = -1,
 	kMain = 0,
 	kMakeUp,
 	kDressUp,

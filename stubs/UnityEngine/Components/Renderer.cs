@@ -23,8 +23,9 @@ namespace UnityEngine
             {
                 if (m_MaterialOwner != GetInstanceID())
                 {
-                    m_Material = m_Material != null ? new Material(m_Material) : new Material(Shader.Find("Sprites/Default"));
-                    m_Material.name = m_Material.name + " (Instance)";
+                    Material source = m_Material;
+                    m_Material = source != null ? new Material(source) : new Material(Shader.Find("Sprites/Default"));
+                    m_Material.name = (source != null ? source.name : "Sprites-Default") + " (Instance)";
                     m_MaterialOwner = GetInstanceID();
                 }
                 return m_Material;

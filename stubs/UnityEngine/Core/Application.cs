@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -14,29 +15,23 @@ namespace UnityEngine
             get { return EngineHost.Platform; }
         }
 
-        // The repository's Assets folder: the one beside Game.sln, found by walking up.
+        // The repository's Assets folder; Stubs.csproj records the repository's root at build time.
         public static string dataPath
         {
             get
             {
                 if (s_dataPath == null)
                 {
-                    s_dataPath = FindAssets(AppContext.BaseDirectory) ?? FindAssets(Directory.GetCurrentDirectory()) ?? Path.GetFullPath("Assets");
+                    foreach (AssemblyMetadataAttribute a in typeof(Application).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
+                    {
+                        if (a.Key == "RepositoryRoot")
+                        {
+                            s_dataPath = Path.GetFullPath(Path.Combine(a.Value, "Assets"));
+                        }
+                    }
                 }
                 return s_dataPath;
             }
-        }
-
-        static string FindAssets(string dir)
-        {
-            for (DirectoryInfo d = new DirectoryInfo(dir); d != null; d = d.Parent)
-            {
-                if (File.Exists(Path.Combine(d.FullName, "Game.sln")))
-                {
-                    return Path.Combine(d.FullName, "Assets");
-                }
-            }
-            return null;
         }
 
         public static string streamingAssetsPath

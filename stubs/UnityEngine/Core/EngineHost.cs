@@ -923,6 +923,10 @@ namespace UnityEngine
             {
                 return null;
             }
+            if (type.IsArray && type.GetElementType().IsValueType)
+            {
+                return ((Array)v).Clone();
+            }
             if (type.IsArray)
             {
                 Array a = (Array)v;

@@ -19,5 +19,7 @@ public static class Program
 		if (EngineHost.QuitRequested) {
 			EngineHost.Print("[quit]");
 		}
+		// Unity writes the PlayerPrefs when the app closes.
+		PlayerPrefs.Save();
 	}
 }

@@ -73,7 +73,7 @@ public static class Character
 		Transform t = Path(dora, "root/" + path);
 		B.Add<SpriteRenderer>(t.gameObject);
 		t.gameObject.SetActive(false);
-		if (mesh) {
+		if (mesh && t.parent.GetComponent<MeshRenderer>() == null) {
 			B.Add<MeshRenderer>(t.parent.gameObject);
 		}
 	}

@@ -81,9 +81,8 @@ public static class MakeUpScene
 		GameObject ui = B.Canvas("Canvas");
 		Transform left = B.Obj("AnchorLeft", ui.transform, -384, 0).transform;
 		Panel(left, "1stSelectPanel").SetActive(false);
-		GameObject reset = Panel(left, "2ndSelectPanel");
-		reset.transform.Find("Icon").GetComponent<Image>().material = new Material(Shader.Find("UI/Default"));
-		B.UI("lock", reset.transform, 30, 30).SetActive(false);
+		// The second template is the visible reset button; its clones copy the lock.
+		B.UI("lock", Panel(left, "2ndSelectPanel").transform, 30, 30).SetActive(false);
 		B.Button("BackBtn", left.Find("2ndSelectPanel"), 0, 420);
 		B.Obj("ShowPos", left, 90, 0);
 		B.Button("TakePhoto", B.Obj("AnchorTopLeft", ui.transform, -384, 568).transform, 70, -70);
@@ -110,7 +109,8 @@ public static class MakeUpScene
 		template.GetComponent<RectTransform>().sizeDelta = new Vector2(120, 120);
 		B.Add<UIButton>(template);
 		B.Add<Button>(template);
-		B.UI("Icon", template.transform);
+		// The icon material the UI managers capture (DressUp from the first panel, MakeUp the second).
+		B.UI("Icon", template.transform).GetComponent<Image>().material = new Material(Shader.Find("UI/Default"));
 		return template;
 	}
 }

@@ -49,7 +49,6 @@ public static class FacePaintScene
 		Transform ropeRoot = B.Obj("RopeRoot", content).transform;
 		fp.Rope = B.Obj("Rope", ropeRoot, 3, 3).transform;
 		B.Box(fp.Rope.gameObject, 0.4f, 1.2f);
-		fp.RopeShadow = B.Obj("RopeShadow", ropeRoot, 3.05f, 3).transform;
 		B.Box(B.Obj("light", content, -2.8f, 3.5f), 1, 1);
 		fp.LightPos = B.Obj("LightPos", content, 0, 4).transform;
 		fp.LightHidePos = B.Obj("LightHidePos", content, 0, 20).transform;

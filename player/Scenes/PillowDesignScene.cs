@@ -84,7 +84,7 @@ public static class PillowDesignScene
 		Transform content = B.UI("Content", B.UI("Viewport", B.UI("Scroll View", ruler.transform).transform).transform).transform;
 		B.Obj("BeginPos", content, -100, 0);
 		B.Obj("ContentPos", content, -100, 0);
-		UGUIDrag head = Drag(B.UI("head", content, -100, 0), 200);
+		Drag(B.UI("head", content, -100, 0), 200);
 		for (int i = 1; i <= 3; i++) {
 			B.UI("content" + i, content, -100, 0);
 		}
@@ -98,7 +98,8 @@ public static class PillowDesignScene
 		UGUIDrag needle = Drag(B.UI("needle", p, 0, -900), 300);
 		needle.IsHorizontalOnly = true;
 		needle.triggerPos = B.Obj("tip", needle.transform, -30, 0).transform;
-		foreach (Transform t in new Transform[] { ruler.transform, pen.transform, scissor.transform, cotton.transform, needle.transform }) {
+		List<Transform> tools = new List<Transform> { ruler.transform, pen.transform, scissor.transform, cotton.transform, needle.transform };
+		foreach (Transform t in tools) {
 			t.gameObject.SetActive(false);
 		}
 
@@ -113,7 +114,7 @@ public static class PillowDesignScene
 		ui.Cloth1Strings = strings1;
 		ui.Cloth2Strings = strings2;
 		ui.PanelPos = canvas.transform.Find("AnchorLeft/PanelPos");
-		ui.Tools = new List<Transform> { ruler.transform, pen.transform, scissor.transform, cotton.transform, needle.transform };
+		ui.Tools = tools;
 		ui.RayMask = 1 << ClothLayer;
 	}
 
@@ -125,7 +126,7 @@ public static class PillowDesignScene
 		float[] xywh = { 0, -1.8f, 3.2f, 0.4f, 1.8f, 0, 0.4f, 3.2f, 0, 1.8f, 3.2f, 0.4f, -1.8f, 0, 0.4f, 3.2f };
 		for (int i = 0; i < 4; i++) {
 			GameObject part = B.Obj("part" + (i + 1), cloth, xywh[i * 4], xywh[i * 4 + 1]);
-			B.Add<SpriteRenderer>(part).color = Color.white;
+			B.Add<SpriteRenderer>(part);
 			part.layer = ClothLayer;
 			B.Box(part, xywh[i * 4 + 2], xywh[i * 4 + 3]);
 		}
@@ -145,6 +146,10 @@ public static class PillowDesignScene
 		}
 	}
 
+	/// <summary>
+	/// A tool that stays where it is dropped (the scripts turn releaseAutoBack on only for the final
+	/// stitch), held within distance of its origin when one is given.
+	/// </summary>
 	static UGUIDrag Drag(GameObject go, float distance)
 	{
 		UGUIDrag d = B.Add<UGUIDrag>(go);
@@ -160,8 +165,7 @@ public static class PillowDesignScene
 	{
 		Transform g = B.UI(name, p).transform;
 		for (int i = 1; i <= n; i++) {
-			Image img = B.UI("string" + i, g).GetComponent<Image>();
-			img.fillAmount = 0;
+			B.UI("string" + i, g).GetComponent<Image>().fillAmount = 0;
 		}
 		return g;
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -270,8 +269,10 @@ public static class Player
 		SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
 		if (sr != null) {
 			Name(sb, "sprite", sr.sprite);
-			// The renderer's own material, read without making one (as Unity's sharedMaterial).
-			Material mat = (Material)typeof(Renderer).GetField("m_Material", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sr);
+			if (sr.color.a < 1) {
+				sb.Append(" alpha=").Append(F(sr.color.a));
+			}
+			Material mat = sr.sharedMaterial;
 			if (mat != null && mat.color != new Color(0, 0, 0, 0)) {
 				sb.Append(" color=").Append(C(mat.color));
 			}

@@ -36,6 +36,12 @@ namespace UnityEngine
                 m_MaterialOwner = GetInstanceID();
             }
         }
+
+        // The material as it is, without making this renderer its own copy.
+        public Material sharedMaterial
+        {
+            get { return m_Material; }
+        }
     }
 
     public sealed class SpriteRenderer : Renderer

@@ -7,6 +7,11 @@ namespace UnityEngine
     {
         internal GameObject m_gameObject;
 
+        // Called when AddComponent has put the component on its GameObject.
+        internal virtual void OnAdded()
+        {
+        }
+
         public GameObject gameObject
         {
             get { return m_gameObject; }

@@ -107,6 +107,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.m_gameObject = this;
             m_components.Add(c);
+            c.OnAdded();
             EngineHost.ComponentAdded(c);
             return c;
         }

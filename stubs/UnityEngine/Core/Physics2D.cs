@@ -24,6 +24,16 @@ namespace UnityEngine
         public Vector2 size = new Vector2(1f, 1f);
         public Vector2 offset = Vector2.zero;
 
+        // As in Unity, a box added beside a sprite takes the sprite's size.
+        internal override void OnAdded()
+        {
+            SpriteRenderer sr = GetComponent<SpriteRenderer>();
+            if (sr != null && sr.sprite != null)
+            {
+                size = sr.sprite.bounds.size;
+            }
+        }
+
         // The box follows the transform's position, rotation and scale.
         public override bool OverlapPoint(Vector2 point)
         {

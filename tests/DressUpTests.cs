@@ -8,11 +8,6 @@ public class DressUpTests
 {
 	const string Second = MakeUpTests.Second;
 
-	public DressUpTests()
-	{
-		MakeUpTests.Fresh();
-	}
-
 	/// <summary>
 	/// The Map with DressUp open, then a tap on its area and the intro played out.
 	/// </summary>

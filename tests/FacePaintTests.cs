@@ -11,12 +11,6 @@ public class FacePaintTests
 	const string Second = "Canvas/AnchorLeft/2ndSelectPanel/Viewport/Content/";
 	const string Friends = "S/Content/Character/";
 
-	public FacePaintTests()
-	{
-		// A new game process starts with the chosen type and sub-type cleared; a test run shares one.
-		typeof(FacePaintSceneManager).TypeInitializer.Invoke(null, null);
-	}
-
 	/// <summary>
 	/// The Map at progress 6, its FacePaint area tapped, the intro played out.
 	/// </summary>

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,35 +11,6 @@ public class MakeUpTests
 	internal const string First = "Canvas/AnchorLeft/1stSelectPanel/Viewport/Content/";
 	internal const string Second = "Canvas/AnchorLeft/2ndSelectPanel/Viewport/Content/";
 	const string Tools = "Canvas/AnchorRight/tool/";
-
-	public MakeUpTests()
-	{
-		Fresh();
-	}
-
-	/// <summary>
-	/// A new game process starts with the scripts' statics at their first values; a test run shares one.
-	/// </summary>
-	internal static void Fresh()
-	{
-		foreach (Type t in new Type[] { typeof(MakeUpSceneManager), typeof(DressUpSceneManager) }) {
-			Static(t, "_currentType", Enum.ToObject(Static(t, "_currentType", null).GetType(), -1));
-			Static(t, "_currentSubType", "");
-		}
-		MakeUpSceneManager.NeedCloseEye = false;
-		Static(typeof(MakeUpSceneManager), "_makeUpSprite", new Dictionary<MakeUpSceneManager.MakeUpType, Dictionary<string, Sprite>>());
-		DataManager.IsDefaultHair = true;
-	}
-
-	// Sets a private static field (value null: only reads it).
-	static object Static(Type t, string field, object value)
-	{
-		FieldInfo f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
-		if (value != null) {
-			f.SetValue(null, value);
-		}
-		return f.GetValue(null);
-	}
 
 	/// <summary>
 	/// Runs the game a tenth of a second at a time until done holds (at most max seconds).

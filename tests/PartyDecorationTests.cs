@@ -11,12 +11,6 @@ public class PartyDecorationTests
 	const string Second = "Canvas/AnchorLeft/2ndSelectPanel/Viewport/Content/";
 	const string Room = "Scene/PartyDecoration/";
 
-	public PartyDecorationTests()
-	{
-		// A new game process starts with the scripts' statics (current part and item) at their first values.
-		typeof(PartyDecorateSceneManager).TypeInitializer.Invoke(null, null);
-	}
-
 	/// <summary>
 	/// The Map at progress 3, a tap on its party area, and the intro played out.
 	/// </summary>

@@ -38,12 +38,6 @@ public class PillowDesignTests
 		"drag " + Tools + "cotton/cotton4 0 380 5\ndrag " + Tools + "cotton/cotton5 0 380 5\ndrag " + Tools + "cotton/cotton6 0 380 5\nwait 1\n" +
 		"drag " + Tools + "needle 0 500 500\nwait 1";
 
-	public PillowDesignTests()
-	{
-		// A new game process starts with the scripts' statics (current category and item) at their first values.
-		typeof(PillowDesignSceneManager).TypeInitializer.Invoke(null, null);
-	}
-
 	/// <summary>
 	/// The Map at progress 4, a tap on its pillow area, the intro played out and the ruler arrived.
 	/// </summary>

@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,7 +25,40 @@ public class GameRun
 	{
 		Dir = dir ?? Path.Combine(Path.GetTempPath(), "pj-test-" + Guid.NewGuid().ToString("N"));
 		EngineHost.Output = Lines.Add;
+		FirstStatics();
 		Player.Boot(Dir);
+	}
+
+	static Dictionary<FieldInfo, object> s_statics;
+
+	/// <summary>
+	/// A new game process starts with the scripts' statics at their first values; the tests share one
+	/// process, so every settable static of the game is put back (collections as fresh copies).
+	/// </summary>
+	static void FirstStatics()
+	{
+		if (s_statics == null) {
+			s_statics = new Dictionary<FieldInfo, object>();
+			foreach (Type t in typeof(DataManager).Assembly.GetTypes()) {
+				if (t.ContainsGenericParameters) {
+					continue;
+				}
+				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!f.IsLiteral && !f.IsInitOnly) {
+						s_statics[f] = Copy(f.GetValue(null));
+					}
+				}
+			}
+		}
+		foreach (KeyValuePair<FieldInfo, object> e in s_statics) {
+			e.Key.SetValue(null, Copy(e.Value));
+		}
+	}
+
+	static object Copy(object value)
+	{
+		return value is ICollection && !(value is Array) ? Activator.CreateInstance(value.GetType(), value) : value;
 	}
 
 	public string Output

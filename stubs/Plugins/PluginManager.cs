@@ -113,14 +113,6 @@ public class PluginManager : MonoBehaviour
         }
     }
 
-    public void RaiseRestoreQuerySuccess(string[] iapIds)
-    {
-        if (OnRestoreQuerySuccessEvent != null)
-        {
-            OnRestoreQuerySuccessEvent(iapIds);
-        }
-    }
-
     public void RaiseAdReward(string itemName, int amount, bool isSkipped)
     {
         if (OnAdsRewardHandler != null)

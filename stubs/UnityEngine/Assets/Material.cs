@@ -55,12 +55,6 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
         public void SetColor(string name, Color value)
         {
             m_Colors[name] = value;
@@ -76,13 +70,6 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value)
         {
             m_Vectors[name] = value;
-        }
-
-        public Vector4 GetVector(string name)
-        {
-            Vector4 value;
-            m_Vectors.TryGetValue(name, out value);
-            return value;
         }
 
         public void SetFloat(string name, float value)
@@ -111,13 +98,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value)
         {
             m_Textures[name] = value;
-        }
-
-        public Texture GetTexture(string name)
-        {
-            Texture value;
-            m_Textures.TryGetValue(name, out value);
-            return value;
         }
     }
 }

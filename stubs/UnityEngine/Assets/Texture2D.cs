@@ -20,22 +20,6 @@ namespace UnityEngine
             Allocate(width, height);
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Math.Clamp(x, 0, m_Width - 1);
-            y = Math.Clamp(y, 0, m_Height - 1);
-            return pixels[y * m_Width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
-            {
-                return;
-            }
-            pixels[y * m_Width + x] = Stored(color);
-        }
-
         public Color[] GetPixels()
         {
             return (Color[])pixels.Clone();
@@ -107,15 +91,6 @@ namespace UnityEngine
                 }
             }
             return true;
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            bool alpha = m_Format != TextureFormat.RGB24;
-            MemoryStream stream = new MemoryStream();
-            new ImageWriter().WritePng(Bytes(alpha), m_Width, m_Height,
-                alpha ? StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha : StbImageWriteSharp.ColorComponents.RedGreenBlue, stream);
-            return stream.ToArray();
         }
 
         public byte[] EncodeToJPG(int quality)

@@ -28,7 +28,6 @@ namespace UnityEngine
         }
 
         private Dictionary<string, Timing> m_Timings = new Dictionary<string, Timing>();
-        private Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         private string m_State;
         private float m_StateStart;
 
@@ -63,16 +62,9 @@ namespace UnityEngine
             m_StateStart = Time.time;
         }
 
+        // No transitions here read the parameters.
         public void SetBool(string name, bool value)
         {
-            m_Bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            m_Bools.TryGetValue(name, out value);
-            return value;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's ParticleSystem: no particles, only whether it plays (for `duration` seconds after Play).
+// Stand-in for Unity's ParticleSystem: no particles, only whether it plays (for a second after Play).
 namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
@@ -6,13 +6,6 @@ namespace UnityEngine
         private float m_Duration = 1f;
         private bool m_Playing;
         private float m_Start;
-
-        // Host-settable (Unity reads it from the system's settings); 1 s unless the host says otherwise.
-        public float duration
-        {
-            get { return m_Duration; }
-            set { m_Duration = value; }
-        }
 
         public bool isPlaying
         {

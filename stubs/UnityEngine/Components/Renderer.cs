@@ -14,8 +14,6 @@ namespace UnityEngine
             set { m_Enabled = value; }
         }
 
-        public int sortingOrder { get; set; }
-
         // As in Unity, the first read gives this renderer its own copy of the material.
         public Material material
         {

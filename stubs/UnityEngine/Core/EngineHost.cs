@@ -781,11 +781,6 @@ namespace UnityEngine
             s_routines.RemoveAll(c => c.m_done);
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string name, float time)
-        {
-            s_invokes.Add(new KeyValuePair<MonoBehaviour, KeyValuePair<string, double>>(mb, new KeyValuePair<string, double>(name, Time.s_time + time)));
-        }
-
         internal static void CancelInvokes(MonoBehaviour mb, string name)
         {
             s_invokes.RemoveAll(i => i.Key == mb && i.Value.Key == name);
@@ -952,7 +947,7 @@ namespace UnityEngine
                 return list;
             }
             string ns = type.Namespace ?? "";
-            bool serializable = (type.Attributes & TypeAttributes.Serializable) != 0 && type.Assembly != typeof(object).Assembly;
+            bool serializable = type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly;
             if (serializable || ns == "UnityEngine.Events" || ns == "UnityEngine.EventSystems" || ns == "UnityEngine.UI")
             {
                 object copy = s_memberwiseClone.Invoke(v, null);

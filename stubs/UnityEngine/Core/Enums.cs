@@ -17,7 +17,6 @@ namespace UnityEngine
 
     public enum Space
     {
-        World = 0,
         Self = 1
     }
 
@@ -32,7 +31,6 @@ namespace UnityEngine
 
     public enum CameraClearFlags
     {
-        Skybox = 1,
-        SolidColor = 2
+        Skybox = 1
     }
 }

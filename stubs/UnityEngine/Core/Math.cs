@@ -21,11 +21,6 @@ namespace UnityEngine
             return value < min ? min : (value > max ? max : value);
         }
 
-        public static int Clamp(int value, int min, int max)
-        {
-            return value < min ? min : (value > max ? max : value);
-        }
-
         public static float Clamp01(float value)
         {
             return Clamp(value, 0f, 1f);
@@ -166,12 +161,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         int m_mask;
-
-        public int value
-        {
-            get { return m_mask; }
-            set { m_mask = value; }
-        }
 
         public static implicit operator int(LayerMask mask)
         {

@@ -18,29 +18,6 @@ namespace UnityEngine
             return EngineHost.StartRoutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.m_owner == this)
-            {
-                routine.m_done = true;
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineHost.StopRoutines(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopRoutines(this, null);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            EngineHost.AddInvoke(this, methodName, time);
-        }
-
         public void CancelInvoke(string methodName)
         {
             EngineHost.CancelInvokes(this, methodName);

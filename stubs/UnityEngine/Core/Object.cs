@@ -109,10 +109,5 @@ namespace UnityEngine
         {
             return (T)EngineHost.Clone(original, null);
         }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)EngineHost.Clone(original, parent);
-        }
     }
 }

@@ -38,11 +38,6 @@ namespace UnityEngine.EventSystems
             return s_PointerBusy;
         }
 
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return s_PointerBusy;
-        }
-
         // Host entry point: a pointer press and release on target. The first object up its parent chain that
         // handles pointer down, up or click gets them; a Button there becomes the selected object.
         public static void Click(GameObject target)

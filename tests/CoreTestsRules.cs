@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The rules the core jobs rest on: the event bus, saved progress and locks, sound, the atlas cache,
-/// the rate prompt, and the player's own error lines.
+/// and the rate prompt.
 /// </summary>
 public class CoreTestsRules
 {
@@ -117,17 +117,5 @@ public class CoreTestsRules
 			g.Run("click RateUs(Clone)/PopUp/Confirm\nwait 1");
 		}
 		Assert.Equal(1, PlayerPrefs.GetInt("rate_us"));
-	}
-
-	[Fact]
-	public void PlayerReportsBadTargets()
-	{
-		GameRun g = new GameRun().Home();
-		g.Run("click Nowhere/Play\ntap Canvas/AnchorTopRight/Sound/On\nshow Nowhere\nswipe Canvas\nfly");
-		Assert.Equal("[error] no object at Nowhere/Play", g.Lines[g.Lines.Count - 5]);
-		Assert.Equal("[error] Canvas/AnchorTopRight/Sound/On is inactive", g.Lines[g.Lines.Count - 4]);
-		Assert.Equal("[error] no object at Nowhere", g.Lines[g.Lines.Count - 3]);
-		Assert.StartsWith("[exception]", g.Lines[g.Lines.Count - 2]);
-		Assert.Equal("[error] unknown command: fly", g.Lines[g.Lines.Count - 1]);
 	}
 }

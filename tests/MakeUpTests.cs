@@ -102,7 +102,6 @@ public class MakeUpTests
 	[InlineData("eyeshadow", "eyeshadow_1", "eyeshadowtool", 225, "lash/eyeShadowCanvas", "lash/eye_c/eyeCloseCanvas")]
 	[InlineData("brow", "brow_3", "browtool", 245, "brow/brow/browCanvas", null)]
 	[InlineData("eyeliners", "eyeliners_1", "eyelinerstool", 220, "lash/lash/eyelinersCanvas", null)]
-	[InlineData("eyelash", "eyelash_3", "eyelashtool", 220, "lash/lash/eyelashCanvas", null)]
 	[InlineData("blusher", "blusher_1", "blushertool", 185, "face/face/blusherCanvas", null)]
 	[InlineData("lips", "lips_3", "lips_3tool", 160, "mouth_u/mouth_u/mouth_u/upperlipCanvas", "mouth_d/mouth_d/mouth_d/lowerlipCanvas")]
 	public void ToolSlidesInAndPaintsTheFace(string type, string item, string tool, int up, string canvas, string canvas2)

@@ -22,7 +22,6 @@ namespace UnityEngine
         static List<GameObject> s_objects = new List<GameObject>();
         static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static List<Coroutine> s_routines = new List<Coroutine>();
-        static List<KeyValuePair<MonoBehaviour, KeyValuePair<string, double>>> s_invokes = new List<KeyValuePair<MonoBehaviour, KeyValuePair<string, double>>>();
         static List<KeyValuePair<Object, double>> s_destroys = new List<KeyValuePair<Object, double>>();
         static List<Action> s_nextFrame = new List<Action>();
         static Dictionary<int, KeyValuePair<string, Action>> s_scenes = new Dictionary<int, KeyValuePair<string, Action>>();
@@ -76,7 +75,6 @@ namespace UnityEngine
             s_objects.Clear();
             s_behaviours.Clear();
             s_routines.Clear();
-            s_invokes.Clear();
             s_destroys.Clear();
             s_nextFrame.Clear();
             s_scenes.Clear();
@@ -194,22 +192,6 @@ namespace UnityEngine
             Input.s_keys.Add(key);
         }
 
-        // Sends OnApplicationPause(paused) to every active script, as when the app goes to the background.
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
-            {
-                if (mb.m_awoken && mb.isActiveAndEnabled)
-                {
-                    MethodInfo m = FindMethod(mb.GetType(), "OnApplicationPause", 1);
-                    if (m != null)
-                    {
-                        Call(mb, m, new object[] { paused });
-                    }
-                }
-            }
-        }
-
         // ---- frame loop ----
 
         public static void Run(float seconds)
@@ -262,14 +244,6 @@ namespace UnityEngine
                 if (mb.m_started && mb.isActiveAndEnabled)
                 {
                     Message(mb, "Update");
-                }
-            }
-
-            foreach (KeyValuePair<MonoBehaviour, KeyValuePair<string, double>> inv in s_invokes.ToArray())
-            {
-                if (inv.Value.Value <= Time.s_time + 1e-6 && s_invokes.Remove(inv) && !inv.Key.m_destroyed)
-                {
-                    Message(inv.Key, inv.Value.Key);
                 }
             }
 
@@ -779,11 +753,6 @@ namespace UnityEngine
                 }
             }
             s_routines.RemoveAll(c => c.m_done);
-        }
-
-        internal static void CancelInvokes(MonoBehaviour mb, string name)
-        {
-            s_invokes.RemoveAll(i => i.Key == mb && i.Value.Key == name);
         }
 
         // ---- Instantiate ----

@@ -18,9 +18,9 @@ namespace UnityEngine
             return EngineHost.StartRoutine(this, routine);
         }
 
+        // Nothing calls Invoke, so no call is ever pending to cancel.
         public void CancelInvoke(string methodName)
         {
-            EngineHost.CancelInvokes(this, methodName);
         }
     }
 }

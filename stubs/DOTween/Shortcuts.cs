@@ -7,9 +7,9 @@ namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
     {
+        // Every ease runs linear here.
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease;
             return t;
         }
 

@@ -35,7 +35,6 @@ namespace DG.Tweening
         internal float duration;
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
-        internal Ease ease = Ease.Linear;
         internal TweenCallback onStart;
         internal TweenCallback onComplete;
         internal float elapsed;

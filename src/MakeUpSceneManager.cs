@@ -727,7 +727,7 @@ public class MakeUpSceneManager : NormalSceneManager
     }
 
     /// <summary>
-    /// Clears only the painter canvases of the last chosen paint type; either may be null.
+    /// Clears the painter canvases of the tool on screen; either may be null.
     /// </summary>
     private void ResetCanvas()
     {

@@ -217,6 +217,23 @@ public class MakeUpTests
 	}
 
 	[Fact]
+	public void ResetClearsTheCanvasOfTheToolOnScreenOnALaterVisit()
+	{
+		GameRun g = Enter(2);
+		Choose(g, "eyeshadow", "eyeshadow_1");
+		g.Run("click Canvas/AnchorTopRight/Done");
+		To(g, "Map");
+		g.Run("tap Map/MakeUp");
+		Until(g, delegate { return g.Scene == "MakeUp" && MakeUpSceneManager.Instance.CurrentCharacter.localPosition == Vector3.zero; });
+		// The item chosen on the first visit is still the current one, so choosing it again only shows the tool.
+		Choose(g, "eyeshadow", "eyeshadow_1");
+		g.Run("drag " + Tools + "eyeshadowtool -294 225\nwait 0.5");
+		Assert.True(Painted(g, "lash/eyeShadowCanvas") > 0);
+		g.Run("click " + Second + "TemplateBtn");
+		Assert.Equal(0, Painted(g, "lash/eyeShadowCanvas"));
+	}
+
+	[Fact]
 	public void HairThatCoversTheRightEarringKeepsItHiddenWhenEarringsChange()
 	{
 		GameRun g = Enter();

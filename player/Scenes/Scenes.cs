@@ -12,7 +12,6 @@ public static class GameScenes
 		EngineHost.RegisterScene(1, "Home", HomeScene.Build);
 		EngineHost.RegisterScene(2, "Story", StoryScene.Build);
 		EngineHost.RegisterScene(3, "Map", MapScene.Build);
-		// TODO: the coordinator enables these once the scene files are in.
 		EngineHost.RegisterScene(4, "MakeUp", MakeUpScene.Build);
 		EngineHost.RegisterScene(5, "DressUp", DressUpScene.Build);
 		EngineHost.RegisterScene(6, "ParyDecoration", PartyDecorationScene.Build);

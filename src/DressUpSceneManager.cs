@@ -287,7 +287,8 @@ public class DressUpSceneManager : NormalSceneManager
 
 	/// <summary>
 	/// A non-null forceparts means a dress is being taken off for a top or pants. The dress parts
-	/// and belt are cleared and the dress resources unloaded, whatever the current category.
+	/// and belt are cleared, its hat undone as on a dress reset, and the dress resources unloaded,
+	/// whatever the current category.
 	/// </summary>
 	private void ResetCharacterDressUp(bool resetSubType, string[] forceparts = null)
 	{
@@ -342,7 +343,7 @@ public class DressUpSceneManager : NormalSceneManager
 				ChangeSprite(sb.ToString(), false, ChangeSpriteType.None, string.Empty);
 			}
 
-			if (_currentType == DressUpType.dress)
+			if (_currentType == DressUpType.dress || forceparts != null)
 			{
 				ChangeSprite("_belt", false, ChangeSpriteType.None, string.Empty);
 				// Taking off a hat-dress while a big hat is worn re-applies the headwear.

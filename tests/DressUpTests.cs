@@ -129,7 +129,7 @@ public class DressUpTests
 	}
 
 	[Fact]
-	public void BigHeadwearHidesUnderAHatDressUntilTheDressIsReset()
+	public void BigHeadwearHidesUnderAHatDressUntilTheDressIsResetOrTakenOff()
 	{
 		GameRun g = Enter();
 		MakeUpTests.Choose(g, "headwear", "headwear_4");
@@ -142,5 +142,11 @@ public class DressUpTests
 		Assert.Equal("headwear4", Sprite("headwear"));
 		g.Run("click " + Second + "dress_4\nwait 0.5");
 		Assert.True(Part("headwear").gameObject.activeSelf);
+		g.Run("click " + Second + "dress_1\nwait 0.5");
+		Assert.False(Part("headwear").gameObject.activeSelf);
+		g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 1");
+		MakeUpTests.Choose(g, "pants", "pants_1");
+		Assert.True(Part("headwear").gameObject.activeSelf);
+		Assert.Equal("headwear4", Sprite("headwear"));
 	}
 }

@@ -86,9 +86,9 @@ public class DataManager : MonoBehaviour
     }
 
 	/// <summary>
-	/// Puts back the kept originals: every duplicate and the current character/decoration are
-	/// destroyed, and the references point again at the originals. Nothing changes when no original
-	/// was stored.
+	/// Puts back the kept originals: every duplicate and the current character/decoration (unless
+	/// it already is the original) are destroyed, and the references point again at the originals.
+	/// Nothing changes when no original was stored.
 	/// </summary>
 	public void ResetData()
 	{
@@ -101,7 +101,7 @@ public class DataManager : MonoBehaviour
 					Destroy(Duplication[i].gameObject);
 			}
 			Duplication.Clear();
-			if(MainCharacter != null)
+			if(MainCharacter != null && MainCharacter != OriginCharacter)
 			{
 				Destroy(MainCharacter.gameObject);
 			}
@@ -110,7 +110,7 @@ public class DataManager : MonoBehaviour
 
 		if(OriginPartyDec != null)
 		{
-			if(PartyDecoration != null)
+			if(PartyDecoration != null && PartyDecoration != OriginPartyDec)
 			{
 				Destroy(PartyDecoration.gameObject);
 			}

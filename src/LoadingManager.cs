@@ -133,8 +133,8 @@ public class LoadingManager : MonoBehaviour
 		Instance = obj.transform.GetComponent<LoadingManager>();
 		Instance.SceneNeedLoad = scene;
 
-		// No bar is shown. The coroutine checks every 0.5 s until Home is active, then enters the
-		// home module.
+		// No bar is shown. The coroutine checks every frame until Home is active, then enters the
+		// home module, before the full bar deactivates the loader and so stops the coroutine.
 		Instance.StartCoroutine(Instance.ShowCrosspromoADs());
 	}
 
@@ -142,7 +142,7 @@ public class LoadingManager : MonoBehaviour
 	{
 		while(SceneManager.GetActiveScene().name.CompareTo("Home") != 0)
 		{
-			yield return new WaitForSeconds(0.5f);
+			yield return null;
 		}
 		ModuleManager.Instance.EnterModule("dailycare1.0_home", true);
 	}
@@ -174,7 +174,7 @@ public class LoadingManager : MonoBehaviour
 		if (_sceneNeedLoad > Scenes.Map && !DataManager.Instance.IsFirstRound) {
 			DataManager.Instance.OpenedScneneCount ++;
 		}
-		while(_ao.isDone){
+		while(!_ao.isDone){
 			yield return new WaitForSeconds (WAIT_TIME);
 		}
 		

@@ -24,7 +24,9 @@ public class LoadingMask : MonoBehaviour
 	{
 		yield return new WaitForSeconds (delay);
 
-		GameObject.Destroy (_instance.gameObject);
-		_instance = null;
+		GameObject.Destroy (gameObject);
+		if (_instance == this) {
+			_instance = null;
+		}
 	}
 }

@@ -70,13 +70,14 @@ public class PopUpUIManager : UIManager
     #region button Event
 
     /// <summary>
-    /// Confirm calls the callback here and then Close calls it again after the fade-out, so on
-    /// confirm it runs twice.
+    /// Confirm calls the callback here and clears it, so Close does not call it again after the
+    /// fade-out.
     /// </summary>
     protected virtual void Confrim()
     {
         if (_callBack != null)
             _callBack();
+        _callBack = null;
         Close();
     }
 

@@ -40,9 +40,12 @@ public class SoundManager : MonoBehaviour {
             if (_bgMusic != null) {
                 _bgMusic.volume = _volume;
             }
-            // Only background music and one-shots follow changes; looping sounds that are already
-            // playing keep their old volume.
             foreach (var item in _oneShot) {
+                if (item.Value != null) {
+                    item.Value.volume = _volume;
+                }
+            }
+            foreach (var item in _continuousShot) {
                 if (item.Value != null) {
                     item.Value.volume = _volume;
                 }
@@ -54,9 +57,7 @@ public class SoundManager : MonoBehaviour {
     public bool IsMute {
         get { return _isMute; }
         set {
-            // Any assignment toggles the mute state; the assigned value is ignored, so setting
-            // true twice unmutes again.
-            _isMute = !_isMute;
+            _isMute = value;
             if (_isMute) {
                 Volume = 0;
                 PlayerPrefs.SetInt("audio", -1);
@@ -96,8 +97,8 @@ public class SoundManager : MonoBehaviour {
 
 
     public static void PlayBGMusic(AudioClip clip) {
-        // Compares by clip name only; a null clip throws here.
-        if (Instance.BGMusic.clip != null && Instance.BGMusic.clip.name.CompareTo(clip.name) == 0) {
+        // Compares by clip name only; a null clip stops the music.
+        if (Instance.BGMusic.clip != null && clip != null && Instance.BGMusic.clip.name.CompareTo(clip.name) == 0) {
             return;
         }
         Instance.PlayLoopMusic(clip, Instance.BGMusic);
@@ -125,13 +126,14 @@ public class SoundManager : MonoBehaviour {
         if (Instance.Volume < 0.01f) {
             return;
         }
-        // One loop per clip name; a repeat call is ignored until StopContinuousSound removes it.
-        if (Instance._continuousShot.ContainsKey(clip.name)) {
+        // One loop per clip name; a repeat call is ignored until StopContinuousSound removes it or
+        // a scene change destroys it.
+        if (Instance._continuousShot.ContainsKey(clip.name) && Instance._continuousShot[clip.name] != null) {
             return;
         }
         var go = new GameObject(clip.name);
         var source = go.AddComponent<AudioSource>();
-        Instance._continuousShot.Add(clip.name, source);
+        Instance._continuousShot[clip.name] = source;
         source.loop = true;
         source.clip = clip;
         source.volume = Instance.Volume;
@@ -218,8 +220,10 @@ public class SoundManager : MonoBehaviour {
         if (!_continuousShot.ContainsKey(name)) {
             return;
         }
-        _continuousShot[name].Stop();
-        Destroy(Instance._continuousShot[name].gameObject);
+        if (_continuousShot[name] != null) {
+            _continuousShot[name].Stop();
+            Destroy(Instance._continuousShot[name].gameObject);
+        }
         Instance._continuousShot.Remove(name);
     }
 }

@@ -260,14 +260,14 @@ public class TakePhoto : PopUpUIManager
 			{
 				// Drops the trailing "Assets" (6 characters) so the file lands in the project
 				// root.
-				string path = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.png";
+				string path = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.jpg";
 				File.WriteAllBytes(path, _photoBytes);
 				
 				return path;
 			}
 			else
 			{
-				string path = Application.persistentDataPath + "/screenshot.png";
+				string path = Application.persistentDataPath + "/screenshot.jpg";
 
 				File.WriteAllBytes(path, _photoBytes);
 				

@@ -236,13 +236,20 @@ public class CoreTests
 	public void MapResetAsksThenClearsProgress()
 	{
 		GameRun g = new GameRun().Map(4);
-		g.Run("click Canvas/AnchorTopLeft/Menu\nwait 0.4\nclick Canvas/AnchorTopLeft/Reset\nwait 0.6");
+		g.Run("tap Map/PartyDecoration\nwait 9");
+		LoadingManager.Loading(Scenes.Map);
+		g.Run("wait 2\nclick Canvas/AnchorTopLeft/Menu\nwait 0.4\nclick Canvas/AnchorTopLeft/Reset\nwait 0.6");
 		Assert.Equal("Are you sure you want to reset this game?", g.Find("Confirm(Clone)/PopUp/Text").GetComponent<Text>().text);
 		g.Run("click Confirm(Clone)/PopUp/Cancel\nwait 1\nclick Canvas/AnchorTopLeft/Reset\nwait 0.6");
 		Assert.Equal("Map", g.Scene);
 		g.Run("click Confirm(Clone)/PopUp/Confirm\nwait 3\nprefs");
 		Assert.Contains("[prefs] GNIPJPLevelProgress = 1", g.Lines);
 		Assert.Equal("Home", g.Scene);
+		LoadingManager.Loading(Scenes.Map);
+		g.Run("wait 2\nclick Canvas/AnchorTopLeft/Menu\nwait 0.4\nclick Canvas/AnchorTopLeft/Reset\nwait 0.6\nclick Confirm(Clone)/PopUp/Confirm\nwait 3");
+		Assert.Equal("Home", g.Scene);
+		Assert.True(DataManager.Instance.MainCharacter != null);
+		Assert.True(DataManager.Instance.PartyDecoration != null);
 	}
 
 	[Fact]
@@ -281,6 +288,10 @@ public class CoreTests
 		PluginManager.Instance.RaiseAdReward("2_pen_2", 1, false);
 		Assert.False(unlocked);
 		Assert.Null(g.Find("VideoCheck(Clone)"));
+		int rated = 0;
+		RateUsManager.Show(delegate() { rated++; });
+		g.Run("wait 0.6\nclick RateUs(Clone)/PopUp/Confirm\nwait 1");
+		Assert.Equal(1, rated);
 		bool back = false;
 		BackToMap.Show(delegate() { back = true; });
 		g.Run("wait 0.6\nclick BackToMap(Clone)/PopUp/Confirm\nwait 2");
@@ -300,7 +311,7 @@ public class CoreTests
 		Assert.Contains("[sound] button_camera 0.2", g.Lines);
 		Texture photo = g.Find("TakePhoto(Clone)/PopUp/Mask/Photo").GetComponent<RawImage>().texture;
 		Assert.Equal(768, photo.width);
-		byte[] jpg = File.ReadAllBytes(Path.Combine(g.Dir, "screenshot.png"));
+		byte[] jpg = File.ReadAllBytes(Path.Combine(g.Dir, "screenshot.jpg"));
 		Assert.Equal(0xD8, jpg[1]);
 		g.Run("wait 1\nclick TakePhoto(Clone)/PopUp/Save\nclick TakePhoto(Clone)/PopUp/Facebook");
 		Assert.True(File.Exists(Path.Combine(g.Dir, "Album", "Girls_Night_In-PJ_Party.jpg")));
@@ -318,6 +329,14 @@ public class CoreTests
 		g.Run("wait 0.4");
 		Assert.NotNull(g.Find("LoadingMask(Clone)"));
 		g.Run("wait 0.2");
+		Assert.Null(g.Find("LoadingMask(Clone)"));
+		LoadingMask.Show();
+		LoadingMask.Remove(0.5f);
+		LoadingMask.Show();
+		g.Run("wait 0.6");
+		Assert.NotNull(g.Find("LoadingMask(Clone)"));
+		LoadingMask.Remove(0);
+		g.Run("wait 0.1");
 		Assert.Null(g.Find("LoadingMask(Clone)"));
 	}
 

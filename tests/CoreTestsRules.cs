@@ -58,7 +58,7 @@ public class CoreTestsRules
 	}
 
 	[Fact]
-	public void SoundSkipsMutedAndRepeatedOneShots()
+	public void SoundSkipsMutedAndRepeatedShotsAndMutesLoops()
 	{
 		GameRun g = new GameRun().Home();
 		Assert.Equal(0.3f, SoundManager.PlayOneShot("UI/pop_up_open"), 3);
@@ -77,7 +77,20 @@ public class CoreTestsRules
 		Assert.Equal(1, g.Count("Play:UI/pop_up_close"));
 		Assert.Equal(0f, SoundManager.Instance.BGMusic.volume);
 		SoundManager.Instance.IsMute = true;
-		Assert.Equal(0.2f, SoundManager.Instance.Volume);
+		Assert.Equal(0f, SoundManager.Instance.Volume);
+
+		SoundManager.Instance.IsMute = false;
+		AudioClip loop = ResourcesLoader.loadResources("UI/button_common") as AudioClip;
+		SoundManager.PlayContinuous(loop);
+		SoundManager.Instance.IsMute = true;
+		Assert.Equal(0f, GameObject.Find("button_common").GetComponent<AudioSource>().volume);
+		SoundManager.Instance.IsMute = false;
+		LoadingManager.Loading(Scenes.Map);
+		g.Run("wait 2");
+		SoundManager.PlayContinuous(loop);
+		Assert.Equal(2, g.Count("[sound] button_common 0.2"));
+		SoundManager.StopMusicByGUID("button_common");
+		SoundManager.PlayBGMusic(null);
 	}
 
 	[Fact]

@@ -87,8 +87,8 @@ public class DataManager : MonoBehaviour
 
 	/// <summary>
 	/// Puts back the kept originals: every duplicate and the current character/decoration (unless
-	/// it already is the original) are destroyed, and the references point again at the originals.
-	/// Nothing changes when no original was stored.
+	/// it already is the original) are destroyed, and the references point again at the originals,
+	/// the decoration at a fresh copy of its original. Nothing changes when no original was stored.
 	/// </summary>
 	public void ResetData()
 	{
@@ -110,11 +110,14 @@ public class DataManager : MonoBehaviour
 
 		if(OriginPartyDec != null)
 		{
-			if(PartyDecoration != null && PartyDecoration != OriginPartyDec)
+			if(PartyDecoration != null)
 			{
 				Destroy(PartyDecoration.gameObject);
 			}
-			PartyDecoration = OriginPartyDec;
+			// A scene decorates the kept room itself, so it gets a copy and the original stays as it
+			// was.
+			PartyDecoration = Instantiate(OriginPartyDec);
+			PartyDecoration.name = "PartyDecoration";
 		}
 		if(PillowTexture != null)
 		{

@@ -250,6 +250,9 @@ public class CoreTests
 		Assert.Equal("Home", g.Scene);
 		Assert.True(DataManager.Instance.MainCharacter != null);
 		Assert.True(DataManager.Instance.PartyDecoration != null);
+		LoadingManager.Loading(Scenes.ParyDecoration);
+		g.Run("wait 9");
+		Assert.NotNull(g.Find("Scene/PartyDecoration/sofa"));
 	}
 
 	[Fact]

@@ -12,6 +12,7 @@ public class FacePaintUIManager : NormalUIManager
 	private Transform _penPos;
 	private Vector3 _originPenPos;
 	private bool _isShowPen = false;
+	private bool _isPenPulse = false;
 	private bool _isShowSideBar = false;
 
 	protected override void Awake ()
@@ -321,9 +322,12 @@ public class FacePaintUIManager : NormalUIManager
 			_isShowPen = true;
 			Pen.gameObject.SetActive(true);
 			Pen.DOLocalMove (_penPos.localPosition, 0.5f).OnComplete(()=>{
-				// The pulse scale comes from the scale when the move finishes, and the loop never
-				// ends.
-				Pen.DOScale(Pen.localScale.x+0.06f,0.5f).SetLoops(-1,LoopType.Yoyo).SetEase(Ease.Linear);
+				// The pulse scale comes from the scale when the first move finishes. The loop never
+				// ends, so it is started once and a later show does not stack another.
+				if (!_isPenPulse) {
+					_isPenPulse = true;
+					Pen.DOScale(Pen.localScale.x+0.06f,0.5f).SetLoops(-1,LoopType.Yoyo).SetEase(Ease.Linear);
+				}
 			});
 		}
 		Pen.Find("toolImg").GetComponent<Image>().sprite = sprite;

@@ -125,6 +125,17 @@ public class FacePaintTests
 
 		g.Run("click " + Second + "TemplateBtn\nwait 0.1");
 		Assert.Equal(0, Painted(g, "amy"));
+
+		// Sent back and shown again twice, the pen still pulses from its own scale to 0.06 more.
+		for (int i = 0; i < 2; i++) {
+			g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 0.6\nclick " + First + "facepaint_1\nwait 0.75");
+		}
+		float most = 0;
+		for (int i = 0; i < 10; i++) {
+			g.Run("wait 0.1");
+			most = Mathf.Max(most, g.Find("Canvas/Pen").transform.localScale.x);
+		}
+		Assert.InRange(most, 1.04f, 1.061f);
 	}
 
 	[Fact]

@@ -213,6 +213,7 @@ public class PartyDecorateSceneManager : NormalSceneManager
     protected override void ChooseFirstType(string typeName)
     {
         _currentType = GetTypeByString(typeName);
+        _currentSubType = string.Empty;
         Logger.Log("FirstType:" + typeName);
         ZoomViewZone(true);
     }
@@ -221,7 +222,7 @@ public class PartyDecorateSceneManager : NormalSceneManager
     {
         ChangeSpriteType type = GetChangeSpriteType(_currentType);
 
-        // Picking the style already shown does nothing, avoiding a reload.
+        // Picking the style just picked for this part does nothing, avoiding a reload.
         if (_currentSubType == typeName)
         {
             return;

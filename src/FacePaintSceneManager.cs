@@ -240,8 +240,10 @@ public class FacePaintSceneManager : NormalSceneManager {
                         // Any name containing "yy" counts as the shadow, so main stencil names
                         // must not contain "yy".
                         if (resourceName.Contains("yy")) {
+                            Unload(_shadowSprite);
                             _shadowSprite = obj as Sprite;
                         } else {
+                            Unload(_paintSprite);
                             _paintSprite = obj as Sprite;
                         }
                     }

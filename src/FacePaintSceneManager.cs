@@ -428,13 +428,15 @@ public class FacePaintSceneManager : NormalSceneManager {
                 Rope.parent.gameObject.SetActive(false);
             });
         });
-        StartCoroutine(RandomAnim());
+        StartCoroutine(RandomAnim(++_randomAnimId));
     }
 
     private string[] _randAnimName = { "eyes", "mouth", "nose", "face" };
-    private IEnumerator RandomAnim() {
-        // The loop ends on the first pass after ZoomOut clears _currentNPC.
-        if (string.IsNullOrEmpty(_currentNPC)) {
+    private int _randomAnimId = 0;
+    private IEnumerator RandomAnim(int id) {
+        // The loop ends on the first pass after ZoomOut clears _currentNPC, or after a later
+        // ZoomIn starts a new loop.
+        if (string.IsNullOrEmpty(_currentNPC) || id != _randomAnimId) {
             yield break;
         }
         int animIndex;
@@ -453,7 +455,7 @@ public class FacePaintSceneManager : NormalSceneManager {
         _npcs[_currentNPC].GetComponentInChildren<Animator>().Play(sb.ToString());
         // Integer Range excludes the upper bound, so the wait is 6 to 9 whole seconds.
         yield return new WaitForSeconds(UnityEngine.Random.Range(6, 10));
-        StartCoroutine(RandomAnim());
+        StartCoroutine(RandomAnim(id));
     }
 
     private void ZoomOut() {

@@ -997,6 +997,7 @@ public class PillowDesignSceneManager : NormalSceneManager
 
                 for (int i = 0; i < words.Count; i++)
                 {
+                    _all.Remove(words[i]);
                     Destroy(words[i].gameObject);
                 }
                 words.Clear();
@@ -1007,6 +1008,7 @@ public class PillowDesignSceneManager : NormalSceneManager
                 var decorate = _decorates;
                 for (int i = 0; i < decorate.Count; i++)
                 {
+                    _all.Remove(decorate[i]);
                     Destroy(decorate[i].gameObject);
                 }
                 decorate.Clear();

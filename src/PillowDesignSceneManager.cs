@@ -653,9 +653,8 @@ public class PillowDesignSceneManager : NormalSceneManager
             _all.RemoveAt(index);
         }
 
-        // Which list the sticker is removed from depends on the currently chosen type, not on what
-        // kind of sticker it is.
-        if (CurrentType == PillowDesignType.word)
+        // The sticker's own list decides which sprites are released and which list it leaves.
+        if (_words.Contains(trans))
         {
             UnloadRes(ChangeSpriteType.Words, sprite.name);
 		

@@ -141,6 +141,11 @@ public class PillowDesignTests
 		Assert.Equal(new Vector2(0, 0), (Vector2)g.Find(Sticker).transform.localPosition);
 		g.Run("click " + Second + "TemplateBtn\nwait 0.1");
 		Assert.Equal(0, Stickers(pillow));
+
+		// A word dragged off while the decorations are picked frees the word's sprite.
+		g.Run("click " + Second + "word_1\nwait 0.2\nclick Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 0.5\nclick " + First + "decorate\nwait 0.5\nswipe " + Sticker + " 400 0\nwait 0.1");
+		Assert.Equal(0, Stickers(pillow));
+		Assert.False(DataManager.Instance.AllSprites[ChangeSpriteType.Words].ContainsKey("word_1"));
 	}
 
 	static int Stickers(Transform pillow)

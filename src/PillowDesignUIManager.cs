@@ -422,6 +422,9 @@ public class PillowDesignUIManager : NormalUIManager
     //工具移动
     private void ToolMove(Transform trans, Transform target, float time = 0.5f, UnityAction action = null)
     {
+        // A new move ends the tool's earlier tweens and pulse, and starts from its own scale.
+        trans.DOKill();
+        trans.localScale = _toolOriginScale[trans];
         // Hidden tools are reactivated first, or the move tween would run on an inactive object.
         if (!trans.gameObject.activeSelf)
         {
@@ -441,8 +444,7 @@ public class PillowDesignUIManager : NormalUIManager
             }
             else
             {
-                // Any other target starts an endless pulse of +0.06 in scale; it is only undone by
-                // a later move to HidePos.
+                // Any other target starts an endless pulse of +0.06 in scale; the next move ends it.
                 trans.DOScale(trans.localScale.x + 0.06f, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
             }
             if (action != null)

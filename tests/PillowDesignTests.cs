@@ -80,6 +80,8 @@ public class PillowDesignTests
 		}
 		Assert.Equal(Vector3.zero, g.Find("Scene/Pillow/Cloth2").transform.localPosition);
 		Assert.Equal(0f, Fill(g, Tools + "Cloth2Strings/string1"));
+		// The scissors, put away for the second cloth, no longer pulse.
+		Assert.Equal(Vector3.one, g.Find(Tools + "scissor").transform.localScale);
 
 		g.Run(Cloth + Stitch);
 		Assert.False(g.Find("Scene/Pillow/Cloth1").activeSelf);

@@ -311,6 +311,7 @@ public class PillowDesignUIManager : NormalUIManager
                     // twice.
                     _needleDrag.OnDragAction += OnStitch;
                     ToolMove(Tools[index], _needlePos[posIndex], 0.5f, new UnityAction(() => {
+                        _alreadyZero = false;
                         _needleDrag.SetOriginPos();
                         EventManager.TriggerEvent("Events.ViewEvents.ShowNextGuide");
                     }));
@@ -340,6 +341,7 @@ public class PillowDesignUIManager : NormalUIManager
             case PillowDesignSceneManager.DesignStep.needle:
                 // Unlike index, the needle spot uses the new sub-step directly.
                 ToolMove(Tools[4], _needlePos[(int)step], 0.2f, new UnityAction(() => {
+                    _alreadyZero = false;
                     _needleDrag.SetOriginPos();
                     // On completion the sewn cloth line empties and the matching stitch line shows
                     // full.

@@ -18,6 +18,8 @@ public class SavePillowTool : MonoBehaviour
 
 		if (BeginSavePillow) {
 			RenderTexture.active = null;
+			// DataManager's texture (the capture of the frame before) is replaced below, so it is freed.
+			Destroy (DataManager.Instance.PillowTexture);
 			Texture2D pillow = new Texture2D (Width, Height, TextureFormat.ARGB32, false);
 			pillow.ReadPixels (new Rect ((Screen.width - Width) / 2, (Screen.height - Height) / 2, Width, Height), 0, 0, false);
 			pillow.Apply ();

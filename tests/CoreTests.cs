@@ -426,9 +426,14 @@ public class CoreTests
 		SavePillowTool.Width = 300;
 		SavePillowTool.Height = 200;
 		SavePillowTool.BeginSavePillow = true;
+		g.Run("wait 0.02");
+		Texture first = img.texture;
 		g.Run("wait 0.05");
 		SavePillowTool.BeginSavePillow = false;
 		Assert.Equal(300, DataManager.Instance.PillowTexture.width);
 		Assert.Same(DataManager.Instance.PillowTexture, img.texture);
+		// Each frame's capture frees the one before it.
+		Assert.NotNull(first);
+		Assert.True(first == null);
 	}
 }

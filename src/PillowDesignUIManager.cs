@@ -433,8 +433,7 @@ public class PillowDesignUIManager : NormalUIManager
             trans.gameObject.SetActive(true);
         }
         Utils.MoveAnim(trans, trans.localPosition, target.localPosition, time,()=> {
-            // Reaching HidePos deactivates the tool and undoes its pulse, e.g. a scale of 1
-            // pulsing to 1.06 returns to 1.
+            // Reaching HidePos deactivates the tool at its own scale, e.g. 1.
             if (target == HidePos)
             {
                 trans.gameObject.SetActive(false);

@@ -255,6 +255,11 @@ public class MakeupTool : BaseTool {
         {
             transform.Find("toolImg").gameObject.SetActive(true);
         }
+        // OnDragToolBegin returned before making the temporary painters, so there is nothing to paint.
+        if (_tempCanvas == null)
+        {
+            return;
+        }
                     
         Transform target = m_drag.triggerPos != null ? m_drag.triggerPos : m_drag.dragTarget;
         if (_isLips || _isBlusher)
@@ -292,6 +297,10 @@ public class MakeupTool : BaseTool {
     protected override void OnDragToolEnd(UGUIDrag drag, PointerEventData eventData)
     {
         base.OnDragToolEnd(drag, eventData);
+        if (_tempCanvas == null)
+        {
+            return;
+        }
 
         if (_isLips || _isBlusher)
         {

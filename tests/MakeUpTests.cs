@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -117,6 +118,27 @@ public class MakeUpTests
 			Assert.True(Painted(g, canvas2) > 0);
 		}
 		Assert.Equal(Vector3.zero, g.Find(Tools + type + "tool").transform.localPosition);
+	}
+
+	[Fact]
+	public void DragOnAStyleALaterLoadPurgedPaintsNothingAndThrowsNothing()
+	{
+		GameRun g = Enter();
+		Choose(g, "eyeshadow", "eyeshadow_1");
+		// Two taps within one load: eyeshadow_3 comes in and purges eyeshadow_1, the one chosen.
+		EventSystem.Click(g.Find(Second + "eyeshadow_3"));
+		EventSystem.Click(g.Find(Second + "eyeshadow_1"));
+		g.Run("wait 0.5\ndrag " + Tools + "eyeshadowtool -294 225\nwait 0.5");
+		Assert.Equal(0, Painted(g, "lash/eyeShadowCanvas"));
+		g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 1");
+		Choose(g, "lips", "lips_3");
+		g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 1");
+		Choose(g, "eyeshadow", "eyeshadow_3");
+		// Back, lips, and a drag of the eyeshadow tool as it slides out: lips have no pictures for eyeshadow_3.
+		g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nclick " + First + "lips\ndrag " + Tools + "eyeshadowtool -294 160\nwait 1");
+		Assert.Equal(0, Painted(g, "mouth_u/mouth_u/mouth_u/upperlipCanvas"));
+		Assert.False(g.Find(Tools + "eyeshadowtool").activeSelf);
+		Assert.Equal(0, g.Count("Exception"));
 	}
 
 	[Fact]

@@ -368,18 +368,19 @@ public class MakeUpSceneManager : NormalSceneManager
                 _makeUpSprite.Add(_currentType, dict);
             }
 
-            // Loads one sprite and caches it under resName for the type current when the load
-            // finishes. The callback runs even when loading fails, so the part counters still
+            // Loads one sprite and caches it under resName for the type chosen when the load
+            // started. The callback runs even when loading fails, so the part counters still
             // advance.
+            MakeUpType loadType = _currentType;
             Action<string, string, Action> loadMakeUpTexture = (path, resName, cb) =>
             {
                 ResourcesLoader.Instance.loadStreamingAssets<Sprite>(path,
                     (obj) =>
                     {
-                        if (obj != null && !_makeUpSprite[_currentType].ContainsKey(resName))
+                        if (obj != null && !_makeUpSprite[loadType].ContainsKey(resName))
                         {
                             obj.name = type;
-                            _makeUpSprite[_currentType].Add(resName, obj as Sprite);
+                            _makeUpSprite[loadType].Add(resName, obj as Sprite);
                         }
                         if (cb != null)
                         {
@@ -407,7 +408,7 @@ public class MakeUpSceneManager : NormalSceneManager
                     stringBuilder.Append("tool.png");
                     // Each lip colour has its own tool sprite. The old one is destroyed only after
                     // the new one arrives, so the UI never shows a destroyed sprite; the event
-                    // tells the UI to refresh.
+                    // tells the UI to refresh while lips are still the chosen type.
                     ResourcesLoader.Instance.loadStreamingAssets<Sprite>(stringBuilder.ToString(),
                         (obj) =>
                         {
@@ -418,7 +419,10 @@ public class MakeUpSceneManager : NormalSceneManager
                                 GameObject.Destroy(oldSprite.texture);
                                 GameObject.Destroy(oldSprite);
                             }
-                            EventManager.TriggerEvent("Events.UIEvents.SetMakeUpToolSprite");
+                            if (_currentType == MakeUpType.lips)
+                            {
+                                EventManager.TriggerEvent("Events.UIEvents.SetMakeUpToolSprite");
+                            }
                         });
 
 
@@ -432,7 +436,7 @@ public class MakeUpSceneManager : NormalSceneManager
                         loadedCount++;
                         if (loadedCount == LIPS_PART_COUNT)
                         {
-                            RemoveUnusedSprite(resName.ToString(), resName2.ToString());
+                            RemoveUnusedSprite(loadType, resName.ToString(), resName2.ToString());
                         }
                     };
 
@@ -470,7 +474,7 @@ public class MakeUpSceneManager : NormalSceneManager
                         loadedCount++;
                         if (loadedCount == EYESHADOW_PART_COUNT)
                         {
-                            RemoveUnusedSprite(type, resName.ToString());
+                            RemoveUnusedSprite(loadType, type, resName.ToString());
                         }
                     };
 
@@ -510,7 +514,7 @@ public class MakeUpSceneManager : NormalSceneManager
                     // loads.
                     Action loadCb = () =>
                     {
-                        RemoveUnusedSprite(type);
+                        RemoveUnusedSprite(loadType, type);
                     };
 
                     stringBuilder.Append(DataManager.getModulePrefix());
@@ -617,15 +621,15 @@ public class MakeUpSceneManager : NormalSceneManager
     }
 
     /// <summary>
-    /// Destroys and drops cached sprites of the current type except the one or two keys in use.
+    /// Destroys and drops cached sprites of the given type except the one or two keys in use.
     /// Keys are collected first and removed after the loop, because removing them inside the
     /// foreach would break enumeration.
     /// </summary>
-    private void RemoveUnusedSprite(string usingType, string usingType2 = null)
+    private void RemoveUnusedSprite(MakeUpType makeUpType, string usingType, string usingType2 = null)
     {
         List<string> needToRemove = new List<string>();
 
-        foreach (KeyValuePair<string, Sprite> i in _makeUpSprite[_currentType])
+        foreach (KeyValuePair<string, Sprite> i in _makeUpSprite[makeUpType])
         {
             Action remove = () =>
             {
@@ -634,7 +638,7 @@ public class MakeUpSceneManager : NormalSceneManager
                 GameObject.DestroyImmediate(i.Value);
             };
 
-            if (_currentType == MakeUpType.lips || _currentType == MakeUpType.eyeshadow)
+            if (makeUpType == MakeUpType.lips || makeUpType == MakeUpType.eyeshadow)
             {
                 if(i.Key.CompareTo(usingType) != 0 && i.Key.CompareTo(usingType2) != 0)
                 {
@@ -652,7 +656,7 @@ public class MakeUpSceneManager : NormalSceneManager
 
         for (int i = 0; i < needToRemove.Count; i++)
         {
-            _makeUpSprite[_currentType].Remove(needToRemove[i]);
+            _makeUpSprite[makeUpType].Remove(needToRemove[i]);
         }
 
         // Frees the destroyed textures' memory after the purge.

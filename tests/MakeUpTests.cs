@@ -165,6 +165,14 @@ public class MakeUpTests
 		Choose(g, "necklace", "necklace_3");
 		Assert.Equal("necklace3", Sprite("body/necklace"));
 		Assert.True(Part("body/necklace").gameObject.activeSelf);
+		// Back and on to hair before the lipstick pictures are in: they are still kept for lips.
+		g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 1\nclick " + First + "lips\nwait 1");
+		EventSystem.Click(g.Find(Second + "lips_3"));
+		EventSystem.Click(g.Find("Canvas/AnchorLeft/2ndSelectPanel/BackBtn"));
+		EventSystem.Click(g.Find(First + "hair"));
+		g.Run("wait 1");
+		Assert.NotNull(MakeUpSceneManager.GetMakeUpSprite(MakeUpSceneManager.MakeUpType.lips, "lips_down_3"));
+		Assert.Equal(0, g.Count("Exception"));
 	}
 
 	[Fact]

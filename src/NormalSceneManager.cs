@@ -98,13 +98,15 @@ public class NormalSceneManager : ScenesManager
 
 		int loaded = 0;
 
-		// Cached sprites return at once and never increment loaded. So the finish step (hiding and
+		// Cached sprites return at once and count as loaded. So the finish step (hiding and
 		// unloading) runs only when at least one part was fetched, and only once every fetched
 		// request has called back.
 		Action<string, string> loadSprite = delegate(string path, string resourceName) {
 			if(DataManager.Instance.AllSprites.ContainsKey(type) && DataManager.Instance.AllSprites[type].ContainsKey(resourceName))
 			{
 				Logger.Log("reuse" + resourceName);
+				resNeedHide.Remove(path);
+				loaded++;
 				if(cb != null)
 				{
 					cb(resourceName);

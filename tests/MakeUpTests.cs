@@ -149,6 +149,11 @@ public class MakeUpTests
 		Assert.Equal("earrings1_l", Sprite("face/face/face/earringLeft"));
 		Assert.Equal("earrings1_r", Sprite("face/face/face/earringRight"));
 		Assert.True(g.Find("MakeUp/Particles/earrings/right").GetComponent<ParticleSystem>().isPlaying);
+		// A half already in from an earlier tap is reused, and the other earrings still go once the rest is in.
+		DataManager.Instance.AllSprites[ChangeSpriteType.earrings].Add("earrings3_l", UnityEngine.Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f), 100f));
+		g.Run("click " + Second + "earrings_3\nwait 0.5");
+		Assert.Equal("earrings3_r", Sprite("face/face/face/earringRight"));
+		Assert.False(DataManager.Instance.AllSprites[ChangeSpriteType.earrings].ContainsKey("earrings1_l"));
 		g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 1");
 		Choose(g, "hair", "hair_3");
 		Assert.Equal("hair3_f", Sprite("face/hair2/hair2/frontHair"));

@@ -121,11 +121,12 @@ public class MakeUpUIManager : NormalUIManager
     {
         base.backToFirstSelect();
         // Hides the tool by sliding it back to the hide position; only after the slide finishes is
-        // _currentTool cleared, so the next selection slides in again.
+        // its pulse stopped and _currentTool cleared, so the next selection slides in again.
         if (MakeUpSceneManager.CheckHaveTool())
         {
             Utils.MoveAnim(_currentTool, Vector3.zero, _hideToolPos.localPosition, delegate
             {
+                _currentTool.DOKill();
                 _currentTool.gameObject.SetActive(false);
                 _currentTool = null;
             });
@@ -170,9 +171,12 @@ public class MakeUpUIManager : NormalUIManager
         _currentTool = _tools[MakeUpSceneManager.CurrentType];
         _currentTool.gameObject.SetActive(true);
         // Scale is reset before starting the endless 1.0 to 1.2 yoyo pulse so the pulse always
-        // starts from normal size.
-        _currentTool.localScale = Vector3.one;
-        _currentTool.DOScale(1.2f, 0.8f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+        // starts from normal size; a tool already shown keeps its pulse.
+        if (isFirstSec)
+        {
+            _currentTool.localScale = Vector3.one;
+            _currentTool.DOScale(1.2f, 0.8f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+        }
         Image image = _currentTool.Find("toolImg").GetComponent<Image>();
         image.sprite = MakeUpSceneManager.GetToolSprite();
         // The tool image takes the sprite's own pixel size, since tool sprites differ in size.

@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -191,6 +192,11 @@ public class MakeUpTests
 		Assert.False(g.Find(Tools + "blushertool").activeSelf);
 		Assert.Equal(g.Find(Tools + "hidePos").transform.localPosition, g.Find(Tools + "blushertool").transform.localPosition);
 		Assert.Equal(g.Find("Canvas/AnchorLeft/ShowPos").transform.position, g.Find("Canvas/AnchorLeft/1stSelectPanel").transform.position);
+		Choose(g, "blusher", "blusher_3");
+		g.Run("click " + Second + "blusher_1\nwait 0.4");
+		// One pulse runs on the tool on screen, however often it came in or changed style.
+		Assert.Equal(1, g.Find(Tools + "blushertool").transform.DOKill());
+		g.Run("click Canvas/AnchorLeft/2ndSelectPanel/BackBtn\nwait 1");
 		Choose(g, "hair", "hair_3");
 		g.Run("click " + Second + "TemplateBtn");
 		Assert.False(Part("face/hair2/hair2/frontHair").gameObject.activeSelf);

@@ -198,10 +198,10 @@ public class NormalSceneManager : ScenesManager
 		{
 			t.parent.GetComponent<MeshRenderer>().enabled = DataManager.IsDefaultHair;
 		}
-		else
+		else if(!part.Contains("necklace") && !part.Contains("earrings"))
 		{
 			// When a calf or forearm sprite is hidden, the bare-skin mesh underneath is shown
-			// again. Other parts leave their mesh off.
+			// again. Other parts leave their mesh off; necklaces and earrings leave it as it is.
 			t.parent.GetComponent<MeshRenderer>().enabled = part.Contains("calf") || part.Contains("forearm");
 		}
 		t.GetComponent<SpriteRenderer>().sprite = null;

@@ -275,10 +275,10 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,IDragHandler,IEndDra
 		float posY = m_cacheDefaultPos.y;
 
 		// Bounces by the full jumpHeight, then half of it: with 25, it rises 25 and then 12.5.
-		seq.Append (tool_default_Image.rectTransform.DOLocalMoveY (posY + jumpHeight, 0.1f));
-		seq.Append (tool_default_Image.rectTransform.DOLocalMoveY (posY, 0.1f));
-		seq.Append (tool_default_Image.rectTransform.DOLocalMoveY (posY + jumpHeight / 2f, 0.1f));
-		seq.Append (tool_default_Image.rectTransform.DOLocalMoveY (posY, 0.1f));
+		seq.Append (tool_default_Image.rectTransform.DOAnchorPosY (posY + jumpHeight, 0.1f));
+		seq.Append (tool_default_Image.rectTransform.DOAnchorPosY (posY, 0.1f));
+		seq.Append (tool_default_Image.rectTransform.DOAnchorPosY (posY + jumpHeight / 2f, 0.1f));
+		seq.Append (tool_default_Image.rectTransform.DOAnchorPosY (posY, 0.1f));
 		seq.OnComplete (delegate() {
 			m_drag.enabled = true;
 			this.enabled = true;
@@ -288,7 +288,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler,IDragHandler,IEndDra
 
 		if (tool_bottom_img) {
 			Sequence seq2 = DOTween.Sequence ();
-            posY = tool_bottom_img.rectTransform.anchoredPosition.y;
+            posY = tool_bottom_img.rectTransform.localPosition.y;
 
             // The bottom image moves down while the tool moves up, starting from its own current
             // Y.

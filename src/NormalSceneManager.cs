@@ -98,9 +98,9 @@ public class NormalSceneManager : ScenesManager
 
 		int loaded = 0;
 
-		// Cached sprites return at once and count as loaded. So the finish step (hiding and
-		// unloading) runs only when at least one part was fetched, and only once every fetched
-		// request has called back.
+		// Cached sprites return at once and count as loaded. The finish step (hiding and
+		// unloading) sits in the fetch callback, so it runs only when at least one part was
+		// fetched, once every part is in.
 		Action<string, string> loadSprite = delegate(string path, string resourceName) {
 			if(DataManager.Instance.AllSprites.ContainsKey(type) && DataManager.Instance.AllSprites[type].ContainsKey(resourceName))
 			{
